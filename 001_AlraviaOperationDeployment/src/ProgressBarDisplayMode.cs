@@ -1,0 +1,29 @@
+using AlraviainstallerNew.Helper;
+using IWshRuntimeLibrary;
+using System.CodeDom.Compiler;
+using System.Data.SQLite;
+using System.Dynamic;
+using System.Management;
+using System.Net.NetworkInformation;
+using System.Security.AccessControl;
+using System.Security.Principal;
+
+namespace Alravia.Operation.Deployment
+{
+    /// <summary>
+    /// Values are implicitly numbered 0 to 5 in declaration order, so reordering members changes
+    /// their stored integers.
+    /// </summary>
+    internal enum ProgressBarDisplayMode
+    {
+        NoText,
+        Percentage,
+        /// <summary>
+        /// Shows the current step count rather than a percentage.
+        /// </summary>
+        CurrProgress,
+        CustomText,
+        TextAndPercentage,
+        TextAndCurrProgress
+    }
+}

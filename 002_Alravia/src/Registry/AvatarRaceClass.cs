@@ -1,0 +1,68 @@
+namespace Alravia.Registry;
+/// <summary>
+/// MasterHash value of race and class combination class name.
+/// </summary>
+public enum AvatarRaceClass : uint
+{
+    /// <summary>
+    /// The values run one apart from 104840 to 104896; the numbers are kept as stored, so adding a
+    /// member must not shift the existing ones.
+    /// </summary>
+    Orpheus = 104840,
+    Conjurer = 104841,
+    Prelate = 104842,
+    Theurgist = 104843,
+    Augur = 104844,
+    Sagittarius = 104845,
+    Praetorian = 104846,
+    Minstrel = 104847,
+    Archmage = 104848,
+    Demonologist = 104849,
+    Templar = 104850,
+    Priest = 104851,
+    Oracle = 104852,
+    Animist = 104853,
+    GibberlingEngineer = 104854,
+    Seer = 104855,
+    Trickster = 104856,
+    Brawler = 104857,
+    Agitator = 104858,
+    Huntmaster = 104859,
+    Gunner = 104860,
+    Specialist = 104861,
+    Defiler = 104862,
+    Avenger = 104863,
+    Inquisitor = 104864,
+    Mentalist = 104865,
+    Stalker = 104866,
+    Vanquisher = 104867,
+    KanianAngel = 104868,
+    Skald = 104869,
+    Druid = 104870,
+    Mechanic = 104871,
+    Magician = 104872,
+    Warlock = 104873,
+    Crusader = 104874,
+    Cleric = 104875,
+    KaniaPsionic = 104876,
+    Ranger = 104877,
+    Champion = 104878,
+    Balladeer = 104879,
+    Shaman = 104880,
+    Reaver = 104881,
+    OrcPsionic = 104882,
+    Marauder = 104883,
+    Brute = 104884,
+    Storyteller = 104885,
+    Trapper = 104886,
+    Spellcaster = 104887,
+    Apologist = 104888,
+    Watcher = 104889,
+    Hunter = 104890,
+    Warlord = 104891,
+    Mesmerist = 104892,
+    Sorcerer = 104893,
+    Savant = 104894,
+    Healer = 104895,
+    Occultist = 104896
+}
