@@ -1,7 +1,4 @@
-using AlraviainstallerNew.Helper;
-using IWshRuntimeLibrary;
 using System.CodeDom.Compiler;
-using System.Data.SQLite;
 using System.Dynamic;
 using System.Management;
 using System.Net.NetworkInformation;

@@ -126,9 +126,8 @@ namespace Alravia.Operation.Deployment {
 		}
 
 		public ModuleVersion(String _version) {
-			// Strings shorter than three characters cannot hold "a.b"; a missing component throws
-			// IndexOutOfRange, and a non-numeric or above-255 part throws Format or Overflow, not
-			// the caught exception.
+			// Strings shorter than three characters cannot hold "a.b"; a missing component, a
+			// non-numeric or an above-255 part is reported as a parse failure below.
 			if(_version == null || _version.Length < 3)
 				throw new ArgumentException("Bad format of version");
 
@@ -144,7 +143,7 @@ namespace Alravia.Operation.Deployment {
 				// Build and Revision default to zero when the string has only two parts.
 				Value = BitConverter.ToInt32(new byte[] { Revision, Build, Minor, Major }, 0);
 			}
-			catch(NullReferenceException) {
+			catch(Exception e) when(e is IndexOutOfRangeException || e is FormatException || e is OverflowException) {
 				throw new ArgumentException("Unable to parse to version: " + _version);
 			}
 		}
@@ -207,8 +206,7 @@ namespace Alravia.Operation.Deployment {
 		}
 
 		public static bool operator ==(ModuleVersion v1, ModuleVersion v2) {
-			// Two null references compare as not equal here, while != below treats them as equal.
-			return (object)v1 != null && (object)v2 != null && v1.Value == v2.Value;
+			return !(v1 != v2);
 		}
 
 		public static bool operator !=(ModuleVersion v1, ModuleVersion v2) {
@@ -235,11 +233,18 @@ namespace Alravia.Operation.Deployment {
 		}
 
 		/// <summary>
-		/// Unlike ++, stepping down does not skip those revisions, so -- can land on a version that
-		/// ++ never produces, and ++ followed by -- need not return the start.
+		/// Steps down the way ++ steps up, skipping revisions 13, 49 and 53, so ++ then -- returns
+		/// the start.
 		/// </summary>
 		public static ModuleVersion operator --(ModuleVersion _version) {
-			return new ModuleVersion(_version.Value - 1);
+			int value = _version.Value;
+			value--;
+			ModuleVersion ver = new ModuleVersion(value);
+			if(ver.Revision == 13 || ver.Revision == 49 || ver.Revision == 53) {
+				value--;
+				return new ModuleVersion(value);
+			}
+			return ver;
 		}
 
 		public int Pack() {
@@ -299,10 +304,13 @@ namespace Alravia.Operation.Deployment {
 			if(other.Type == 0 || other.Type != Type)
 				return false;
 
-			// Only checks that every file here exists in the other list, so the other patch may
-			// hold extra files and still match.
+			// Every file here must exist in the other list and every file there in this one.
 			foreach(var file in Files) {
 				if(!other.Files.Any(x => x.Equals(file)))
+					return false;
+			}
+			foreach(var file in other.Files) {
+				if(!Files.Any(x => x.Equals(file)))
 					return false;
 			}
 

@@ -1,3 +1,5 @@
+using System.Runtime.Serialization.Formatters.Binary;
+
 namespace Alravia.Operation.Client.BridgeClient
 {
     [System.Serializable]
@@ -10,5 +12,23 @@ namespace Alravia.Operation.Client.BridgeClient
         public static Configuration Instance;
 
         public string Thumbprint;
+
+        const string FileName = "Configuration.bin";
+
+        /// <summary>
+        /// Loads Instance from Configuration.bin in the working folder, beside telegram.session.
+        /// </summary>
+        public static void Load()
+        {
+            if (File.Exists(FileName))
+                using (var stream = File.OpenRead(FileName))
+                    Instance = (Configuration)new BinaryFormatter().Deserialize(stream);
+        }
+
+        public static void Save()
+        {
+            using (var stream = File.Create(FileName))
+                new BinaryFormatter().Serialize(stream, Instance);
+        }
     }
 }

@@ -19,6 +19,7 @@ using Alravia.Operation.Client.BridgeClient;
 using System.Security.Authentication;
 using AuthenticationException = System.Security.Authentication.AuthenticationException;
 using Grpc.Net.Client;
+using Grpc.Net.Client.Web;
 
 namespace Alravia.Operation.Client.BridgeClient
 {
@@ -72,8 +73,8 @@ namespace Alravia.Operation.Client.BridgeClient
             Shown += this.MainUI_Shown;
             FormClosing += (s, e) =>
             {
-                // Cancels only the current subscription; IsRunning stays true, so a loop that is
-                // still running opens a new one.
+                // Stops the loop and cancels the current subscription, so no new one is opened.
+                IsRunning = false;
                 cancellationTokenSource?.Cancel();
             };
         }
@@ -83,6 +84,12 @@ namespace Alravia.Operation.Client.BridgeClient
             Helpers.Log = (i, s) => { InvokeSafe(() => txtLog.AppendText(s + Environment.NewLine)); };
             try
             {
+                Configuration.Load();
+                if (Configuration.Instance?.ApiHash != null)
+                {
+                    txtApiId.Text = Configuration.Instance.ApiId.ToString();
+                    txtApiHash.Text = Configuration.Instance.ApiHash;
+                }
                 // Auto-resume happens only when both API fields, the session file and a signed-in
                 // LastLogin.bin all exist; any missing part leaves manual login and connect to the
                 // user.
@@ -96,6 +103,10 @@ namespace Alravia.Operation.Client.BridgeClient
                 this.client = new WTelegram.Client(apiId, txtApiHash.Text, session_pathname);
                 // The connect is not awaited, so a failure here is not caught by this handler.
                 this.client.ConnectAsync(true).ConfigureAwait(false);
+                this.client.LoginUserIfNeeded().ContinueWith((t) =>
+                {
+                    InvokeSafe(() => ContinueLoadAfterTelegramLogin(t));
+                });
 
                 // LastLogin.bin is read from a Coordinator folder beside the working directory, so
                 // the tool must be started from its own folder.
@@ -114,7 +125,7 @@ namespace Alravia.Operation.Client.BridgeClient
                         store.Open(OpenFlags.OpenExistingOnly);
                         // The certificate is matched by comparing its hash with the stored bytes,
                         // so a renewed certificate with a new hash is not found.
-                        MainUI.ConnectCertificate = store.Certificates.FirstOrDefault(x => x.GetCertHash().AsSpan().SequenceEqual(info.LastThumbprint));
+                        MainUI.ConnectCertificate = store.Certificates.Cast<X509Certificate2>().FirstOrDefault(x => x.GetCertHash().AsSpan().SequenceEqual(info.LastThumbprint));
 
                         if (MainUI.ConnectCertificate is null)
                         {
@@ -232,6 +243,10 @@ namespace Alravia.Operation.Client.BridgeClient
             {
                 this.QRBox.Visible = false;
                 btnLogin.Text = "Telegram logged in";
+                Configuration.Instance ??= new Configuration();
+                Configuration.Instance.ApiId = long.Parse(txtApiId.Text);
+                Configuration.Instance.ApiHash = txtApiHash.Text;
+                Configuration.Save();
                 tray.ShowBalloonTip(500, "Alravia Bridge Client", "Telegram logged in as [" + taskLogin.Result.MainUsername + "]", ToolTipIcon.Info);
             }
             else
@@ -259,13 +274,14 @@ namespace Alravia.Operation.Client.BridgeClient
             this.btnConnect.Enabled = false;
             IsRunning = true;
 
-            // This loop has no delay between subscriptions; only the catch blocks in Listen slow
-            // it down after errors.
+            // Waits 5 s after each ended subscription, as the resume loop does, so that a relay
+            // which closes streams at once is not reconnected in a tight loop.
             _ = Task.Factory.StartNew(() =>
             {
                 while (IsRunning)
                 {
                     Listen().Wait();
+                    Task.Delay(5000).Wait();
                 }
             }, TaskCreationOptions.LongRunning | TaskCreationOptions.PreferFairness);
 
@@ -589,7 +605,7 @@ namespace Alravia.Operation.Client.BridgeClient
 
                 options.ChannelOptionsActions.Add(o =>
                 {
-                    o.HttpHandler = _httpClientHandler;
+                    o.HttpHandler = new GrpcWebHandler(_httpClientHandler);
                 });
             }
 

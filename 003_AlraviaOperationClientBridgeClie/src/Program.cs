@@ -12,7 +12,6 @@ namespace Alravia.Operation.Client.BridgeClient
             // effect on it.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
 
             Application.Run(new MainUI());
         }

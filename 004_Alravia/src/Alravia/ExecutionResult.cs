@@ -73,17 +73,17 @@ public class ExecutionResult
     {
         string text = ExecutionCode switch
         {
-            Operation.ExecutionCode.BadDataSequence => "Bad data sequence",
+            Operation.ExecutionCode.DataConstrainException => "Bad data sequence",
             Operation.ExecutionCode.InternalError => "Internal Error",
-            Operation.ExecutionCode.BadInput => "Bad input",
-            Operation.ExecutionCode.WrongOperation => "Wrong operation",
-            Operation.ExecutionCode.Unauthorized => "Unauthorized or not logged in",
-            Operation.ExecutionCode.Failed => "Unidentified Error",
-            Operation.ExecutionCode.NotFound => "Key not found",
-            Operation.ExecutionCode.PinRequired => "Higher validation required",
-            Operation.ExecutionCode.ApprovalRequired => "Additional clearance required",
-            Operation.ExecutionCode.Canceled => "Operation has been cancelled",
-            Operation.ExecutionCode.OK => "Success",
+            Operation.ExecutionCode.InvalidArgument => "Bad input",
+            Operation.ExecutionCode.InvalidOperation => "Wrong operation",
+            Operation.ExecutionCode.UnAuthorized => "Unauthorized or not logged in",
+            Operation.ExecutionCode.Unknown => "Unidentified Error",
+            Operation.ExecutionCode.KeyNotFound => "Key not found",
+            Operation.ExecutionCode.LowValidation => "Higher validation required",
+            Operation.ExecutionCode.NoClearance => "Additional clearance required",
+            Operation.ExecutionCode.OperationCancelled => "Operation has been cancelled",
+            Operation.ExecutionCode.Success => "Success",
             _ => null
         };
 
@@ -109,7 +109,7 @@ public class ExecutionResult
     [DebuggerStepThrough]
     public void Assert()
     {
-        if(ExecutionCode != Operation.ExecutionCode.OK)
+        if(ExecutionCode != Operation.ExecutionCode.Success)
         {
             // End execution as something bad has happened
             if(Message != null)
