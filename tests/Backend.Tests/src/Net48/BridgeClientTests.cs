@@ -1,25 +1,23 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using Alravia.Operation.Client.BridgeClient;
+using QRCoder;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Backend.Tests
 {
     public class BridgeClientTests : IDisposable
     {
         const string ApiHash = "0123456789abcdef0123456789abcdef";
-        readonly ITestOutputHelper output;
         MainUI form;
 
-        public BridgeClientTests(ITestOutputHelper output)
+        public BridgeClientTests()
         {
-            this.output = output;
             var dir = Path.Combine(Path.GetTempPath(), "bridge-" + Guid.NewGuid().ToString("N"), "client");
             Directory.CreateDirectory(dir);
             Environment.CurrentDirectory = dir;
+            Configuration.Instance = null;
         }
 
         public void Dispose() => Ui.Run(() => form?.Close());
@@ -28,26 +26,70 @@ namespace Backend.Tests
 
         T Get<T>(string field) => Ui.Get<T>(form, field);
 
+        void Login(string apiId, string apiHash) => Ui.Post(() =>
+        {
+            Get<TextBox>("txtApiId").Text = apiId;
+            Get<TextBox>("txtApiHash").Text = apiHash;
+            Get<Button>("btnLogin").PerformClick();
+        });
+
         [Fact]
-        public void QrLogin()
+        public void QrLoginShowsTheLoginCodeThenSignsIn()
         {
             Open();
             int height = Ui.Run(() => form.Height);
+            Ui.Run(() => Login("12345", ApiHash));
             Ui.Run(() =>
             {
-                Get<TextBox>("txtApiId").Text = "12345";
-                Get<TextBox>("txtApiHash").Text = ApiHash;
-                Get<Button>("btnLogin").PerformClick();
                 Assert.True(form.Height > height);
-                Assert.NotNull(Get<PictureBox>("QRBox").Image);
+                using (var generator = new QRCodeGenerator())
+                using (var data = generator.CreateQrCode("tg://login?token=" + new string('A', 43), QRCodeGenerator.ECCLevel.Q))
+                using (var png = new MemoryStream(new PngByteQRCode(data).GetGraphic(20)))
+                    Assert.Equal(System.Drawing.Image.FromStream(png).Size, Get<PictureBox>("QRBox").Image.Size);
             });
             Ui.WaitFor(() => Get<Button>("btnLogin").Text == "Telegram logged in");
-            Ui.Run(() =>
-            {
-                foreach (Form f in Application.OpenForms)
-                    output.WriteLine(f.GetType() + " [" + f.Text + "] " + f.Visible);
-            });
+            Assert.Contains("Telegram logged in as [" + Environment.UserName + "]", Ui.Balloons());
             Assert.Equal(height, Ui.Run(() => form.Height));
+        }
+
+        [Fact]
+        public void LoginRefusesMissingOrRejectedApiValues()
+        {
+            Open();
+            Login("", ApiHash);
+            Assert.Equal("Please fill api_id", Ui.CloseMessageBox());
+            Login("12345", "");
+            Assert.Equal("Please fill api_hash", Ui.CloseMessageBox());
+            int height = Ui.Run(() => form.Height);
+            Login("12345", "not-a-hash");
+            Ui.WaitFor(() => Get<Button>("btnLogin").Enabled && form.Height == height);
+            Assert.NotEqual("Telegram logged in", Ui.Run(() => Get<Button>("btnLogin").Text));
+        }
+
+        [Fact]
+        public void MinimisingHidesToTheTrayAndDoubleClickRestores()
+        {
+            Open();
+            Ui.Run(() => form.WindowState = FormWindowState.Minimized);
+            Ui.WaitFor(() => !form.Visible);
+            Assert.Contains("AO Server Windows is hidden", Ui.Balloons());
+            Ui.Run(() => typeof(NotifyIcon).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(Get<NotifyIcon>("tray"), new object[] { EventArgs.Empty }));
+            Ui.WaitFor(() => form.Visible && form.WindowState == FormWindowState.Normal);
+        }
+
+        [Fact]
+        public void LogLinesShowInTheLogBox()
+        {
+            Open();
+            WTelegram.Helpers.Log(2, "a line from the client library");
+            Ui.WaitFor(() => Get<TextBox>("txtLog").Text.Contains("a line from the client library"));
+            int height = Ui.Run(() => form.Height);
+            Ui.Run(() => Get<CheckBox>("chkShowLog").Checked = true);
+            Ui.Run(() => Assert.Equal(0, form.Controls.GetChildIndex(Get<TextBox>("txtLog"))));
+            Assert.True(Ui.Run(() => form.Height) > height);
+            Ui.Run(() => Get<CheckBox>("chkShowLog").Checked = false);
+            Ui.Run(() => Assert.Equal(form.Controls.Count - 1, form.Controls.GetChildIndex(Get<TextBox>("txtLog"))));
         }
     }
 }

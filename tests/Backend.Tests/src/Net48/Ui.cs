@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -11,7 +14,7 @@ namespace Backend.Tests
     /// <summary>One UI thread with a message loop, shared by the tests that drive the bridge client's form.</summary>
     static class Ui
     {
-        static Control marshal;
+        static readonly Control marshal;
 
         static Ui()
         {
@@ -20,7 +23,6 @@ namespace Backend.Tests
             var thread = new Thread(() =>
             {
                 control = new Control();
-                control.CreateControl();
                 _ = control.Handle;
                 ready.Set();
                 Application.Run();
@@ -35,6 +37,9 @@ namespace Backend.Tests
 
         public static void Run(Action action) => marshal.Invoke(action);
 
+        /// <summary>Runs an action that may open a modal message box, without waiting for it.</summary>
+        public static void Post(Action action) => marshal.BeginInvoke(action);
+
         public static void WaitFor(Func<bool> condition, int seconds = 30)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); !Run(condition); Thread.Sleep(100))
@@ -43,5 +48,38 @@ namespace Backend.Tests
 
         public static T Get<T>(object owner, string field) =>
             (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+        /// <summary>The texts of the tray balloons that are showing.</summary>
+        public static string[] Balloons() =>
+            Run(() => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow").Select(f => f.Text).ToArray());
+
+        /// <summary>Waits for a message box, closes it and returns its text.</summary>
+        public static string CloseMessageBox()
+        {
+            string text = null;
+            WaitFor(() =>
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                text = box == null ? null : Get<string>(box, "msgbox_text");
+                box?.Close();
+                return box != null;
+            });
+            return text;
+        }
+
+        public static string Repo(string path)
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Backend.slnx")))
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return Path.Combine(dir, path);
+        }
+
+        public static Process Start(string script, params string[] args)
+        {
+            var info = new ProcessStartInfo("bash", "\"" + Repo(script) + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            return Process.Start(info);
+        }
     }
 }
