@@ -22,7 +22,7 @@ namespace Backend.Tests
 
         public void Dispose() => Ui.Run(() => form?.Close());
 
-        MainUI Open() => form = Ui.Run(() => { var f = new MainUI(); f.Show(); return f; });
+        void Open() => Ui.Run(() => { form = new MainUI(); form.Show(); });
 
         T Get<T>(string field) => Ui.Get<T>(form, field);
 
@@ -38,7 +38,7 @@ namespace Backend.Tests
         {
             Open();
             int height = Ui.Run(() => form.Height);
-            Ui.Run(() => Login("12345", ApiHash));
+            Login("12345", ApiHash);
             Ui.Run(() =>
             {
                 Assert.True(form.Height > height);
@@ -87,7 +87,7 @@ namespace Backend.Tests
             int height = Ui.Run(() => form.Height);
             Ui.Run(() => Get<CheckBox>("chkShowLog").Checked = true);
             Ui.Run(() => Assert.Equal(0, form.Controls.GetChildIndex(Get<TextBox>("txtLog"))));
-            Assert.True(Ui.Run(() => form.Height) > height);
+            Ui.WaitFor(() => form.Height > height);
             Ui.Run(() => Get<CheckBox>("chkShowLog").Checked = false);
             Ui.Run(() => Assert.Equal(form.Controls.Count - 1, form.Controls.GetChildIndex(Get<TextBox>("txtLog"))));
         }

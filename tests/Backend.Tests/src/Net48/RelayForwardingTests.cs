@@ -63,7 +63,15 @@ namespace Backend.Tests
 
         string Log => Ui.Run(() => Get<TextBox>("txtLog").Text);
 
-        void Open() => form = Ui.Run(() => { var f = new MainUI(); f.Show(); return f; });
+        /// <summary>Opens a new form; without waiting, a message box that its start shows may stay open.</summary>
+        void Open(bool wait = true)
+        {
+            Action open = () => { form = new MainUI(); form.Show(); };
+            if (wait)
+                Ui.Run(open);
+            else
+                Ui.Post(open);
+        }
 
         /// <summary>A QR login (which saves the API values and the session), then the Coordinator's sign-in.</summary>
         void LoginAndSignIn(int days = 7)
@@ -127,13 +135,13 @@ namespace Backend.Tests
             var unknown = (byte[])signedIn.Clone();
             unknown[unknown.Length - 1] ^= 0xFF;
             File.WriteAllBytes(lastLogin, unknown);
-            Ui.Post(() => Open());
+            Open(false);
             Assert.Equal("Unable to find certificate for last Coordinator login", Ui.CloseMessageBox());
             Ui.Run(() => form.Close());
 
             var signIn = Ui.Start("stubs/coordinator-signin.sh", dir, "-1");
             signIn.WaitForExit();
-            Ui.Post(() => Open());
+            Open(false);
             Assert.Equal("Connect certificate expired", Ui.CloseMessageBox());
             Ui.Run(() => form.Close());
 
