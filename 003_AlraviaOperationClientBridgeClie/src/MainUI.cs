@@ -526,6 +526,7 @@ namespace Alravia.Operation.Client.BridgeClient
             // 
             // MainUI
             // 
+            this.Font = new System.Drawing.Font("Segoe UI", 9F);
             this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(329, 99);
