@@ -7,32 +7,44 @@ using Xunit;
 
 namespace Backend.Tests
 {
-    public class BridgeClientTests : IDisposable
+    /// <summary>Each test runs a new form in a new working folder.</summary>
+    public abstract class FormTests : IDisposable
     {
-        const string ApiHash = "0123456789abcdef0123456789abcdef";
-        MainUI form;
+        protected const string ApiHash = "0123456789abcdef0123456789abcdef";
+        protected readonly string dir = Path.Combine(Path.GetTempPath(), "bridge-" + Guid.NewGuid().ToString("N"), "client");
+        private protected MainUI form;
 
-        public BridgeClientTests()
+        protected FormTests()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "bridge-" + Guid.NewGuid().ToString("N"), "client");
             Directory.CreateDirectory(dir);
             Environment.CurrentDirectory = dir;
             Configuration.Instance = null;
         }
 
-        public void Dispose() => Ui.Run(() => form?.Close());
+        public virtual void Dispose() => Ui.Run(() => form?.Close());
 
-        void Open() => Ui.Run(() => { form = new MainUI(); form.Show(); });
+        /// <summary>Opens a new form; without waiting, a message box that its start shows may stay open.</summary>
+        protected void Open(bool wait = true)
+        {
+            Action open = () => { form = new MainUI(); form.Show(); };
+            if (wait)
+                Ui.Run(open);
+            else
+                Ui.Post(open);
+        }
 
-        T Get<T>(string field) => Ui.Get<T>(form, field);
+        protected T Get<T>(string field) => Ui.Get<T>(form, field);
 
-        void Login(string apiId, string apiHash) => Ui.Post(() =>
+        protected void Login(string apiId, string apiHash) => Ui.Post(() =>
         {
             Get<TextBox>("txtApiId").Text = apiId;
             Get<TextBox>("txtApiHash").Text = apiHash;
             Get<Button>("btnLogin").PerformClick();
         });
+    }
 
+    public class BridgeClientTests : FormTests
+    {
         [Fact]
         public void QrLoginShowsTheLoginCodeThenSignsIn()
         {

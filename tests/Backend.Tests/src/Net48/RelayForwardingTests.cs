@@ -36,58 +36,36 @@ namespace Backend.Tests
         public void Dispose() => process.Kill();
     }
 
-    public class RelayForwardingTests : IClassFixture<Relay>, IDisposable
+    public class RelayForwardingTests : FormTests, IClassFixture<Relay>
     {
-        const string ApiHash = "0123456789abcdef0123456789abcdef";
         readonly Relay relay;
-        readonly string dir;
-        MainUI form;
 
-        public RelayForwardingTests(Relay relay)
-        {
-            this.relay = relay;
-            dir = Path.Combine(Path.GetTempPath(), "bridge-" + Guid.NewGuid().ToString("N"), "client");
-            Directory.CreateDirectory(dir);
-            Environment.CurrentDirectory = dir;
-            Configuration.Instance = null;
-        }
+        public RelayForwardingTests(Relay relay) => this.relay = relay;
 
-        public void Dispose()
+        public override void Dispose()
         {
             // A closed form's loop ends after its 5 s wait; the next test starts after that.
-            Ui.Run(() => form?.Close());
+            base.Dispose();
             Thread.Sleep(6000);
         }
 
-        T Get<T>(string field) => Ui.Get<T>(form, field);
-
         string Log => Ui.Run(() => Get<TextBox>("txtLog").Text);
 
-        /// <summary>Opens a new form; without waiting, a message box that its start shows may stay open.</summary>
-        void Open(bool wait = true)
+        void SignIn(string days = "7")
         {
-            Action open = () => { form = new MainUI(); form.Show(); };
-            if (wait)
-                Ui.Run(open);
-            else
-                Ui.Post(open);
+            var signIn = Ui.Start("stubs/coordinator-signin.sh", dir, days);
+            signIn.WaitForExit();
+            Assert.Equal(0, signIn.ExitCode);
         }
 
         /// <summary>A QR login (which saves the API values and the session), then the Coordinator's sign-in.</summary>
-        void LoginAndSignIn(int days = 7)
+        void LoginAndSignIn()
         {
             Open();
-            Ui.Run(() =>
-            {
-                Get<TextBox>("txtApiId").Text = "12345";
-                Get<TextBox>("txtApiHash").Text = ApiHash;
-                Get<Button>("btnLogin").PerformClick();
-            });
+            Login("12345", ApiHash);
             Ui.WaitFor(() => Get<Button>("btnLogin").Text == "Telegram logged in");
             Ui.Run(() => form.Close());
-            var signIn = Ui.Start("stubs/coordinator-signin.sh", dir, days.ToString());
-            signIn.WaitForExit();
-            Assert.Equal(0, signIn.ExitCode);
+            SignIn();
         }
 
         [Fact]
@@ -139,8 +117,7 @@ namespace Backend.Tests
             Assert.Equal("Unable to find certificate for last Coordinator login", Ui.CloseMessageBox());
             Ui.Run(() => form.Close());
 
-            var signIn = Ui.Start("stubs/coordinator-signin.sh", dir, "-1");
-            signIn.WaitForExit();
+            SignIn("-1");
             Open(false);
             Assert.Equal("Connect certificate expired", Ui.CloseMessageBox());
             Ui.Run(() => form.Close());
