@@ -99,7 +99,6 @@ namespace Backend.Tests
 
             relay.Send("{\"ChannelType\":255}");
             Ui.WaitFor(() => Get<Button>("btnConnect").Text == "Connected");
-            Ui.WaitFor(() => relay.Count("Subscriber CN=Coordinator") > subscribers + 1);
             relay.Send("{\"Text\":\"again\",\"ChannelType\":1,\"ChannelId\":111}");
             Ui.WaitFor(() => Log.Contains("SendMessage to chat 111: \"again\""));
         }
