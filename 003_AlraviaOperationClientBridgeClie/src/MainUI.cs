@@ -108,42 +108,7 @@ namespace Alravia.Operation.Client.BridgeClient
                     InvokeSafe(() => ContinueLoadAfterTelegramLogin(t));
                 });
 
-                // LastLogin.bin is read from a Coordinator folder beside the working directory, so
-                // the tool must be started from its own folder.
-                var lastlogin_path = Path.GetFullPath(Path.Combine(@"..\", "Coordinator", @"LastLogin.bin"));
-                if (!File.Exists(lastlogin_path)) return;
-                using (var configReader = File.OpenRead(lastlogin_path))
-                {
-                    cacheLogin info = Serializer.Deserialize<cacheLogin>(configReader);
-                    if (!info.SignedIn)
-                    {
-                        return;
-                    }
-
-                    using (X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
-                    {
-                        store.Open(OpenFlags.OpenExistingOnly);
-                        // The certificate is matched by comparing its hash with the stored bytes,
-                        // so a renewed certificate with a new hash is not found.
-                        MainUI.ConnectCertificate = store.Certificates.Cast<X509Certificate2>().FirstOrDefault(x => x.GetCertHash().AsSpan().SequenceEqual(info.LastThumbprint));
-
-                        if (MainUI.ConnectCertificate is null)
-                        {
-                            // OperationCanceledException marks expected setup failures, which show
-                            // only their message instead of a full stack trace.
-                            throw new OperationCanceledException("Unable to find certificate for last Coordinator login");
-                        }
-
-                        // NotAfter is in local time, so it is compared with DateTime.Now rather
-                        // than UtcNow.
-                        if (MainUI.ConnectCertificate.NotAfter < DateTime.Now)
-                        {
-                            throw new OperationCanceledException("Connect certificate expired");
-                        }
-                        
-                    }
-
-                }
+                if (!LoadConnectCertificate()) return;
 
                 // IsRunning must be set before the loop starts, or the loop would exit before its
                 // first pass.
@@ -170,6 +135,52 @@ namespace Alravia.Operation.Client.BridgeClient
             {
                 MessageBox.Show(this, ex.ToString());
             }
+        }
+
+        /// <summary>
+        /// Reads the certificate of the last Coordinator login into ConnectCertificate; false when
+        /// LastLogin.bin is missing or not signed in, OperationCanceledException when the certificate
+        /// is missing or expired.
+        /// </summary>
+        bool LoadConnectCertificate()
+        {
+            // LastLogin.bin is read from a Coordinator folder beside the working directory, so
+            // the tool must be started from its own folder.
+            var lastlogin_path = Path.GetFullPath(Path.Combine(@"..\", "Coordinator", @"LastLogin.bin"));
+            if (!File.Exists(lastlogin_path)) return false;
+            using (var configReader = File.OpenRead(lastlogin_path))
+            {
+                cacheLogin info = Serializer.Deserialize<cacheLogin>(configReader);
+                if (!info.SignedIn)
+                {
+                    return false;
+                }
+
+                using (X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.OpenExistingOnly);
+                    // The certificate is matched by comparing its hash with the stored bytes,
+                    // so a renewed certificate with a new hash is not found.
+                    MainUI.ConnectCertificate = store.Certificates.Cast<X509Certificate2>().FirstOrDefault(x => x.GetCertHash().AsSpan().SequenceEqual(info.LastThumbprint));
+
+                    if (MainUI.ConnectCertificate is null)
+                    {
+                        // OperationCanceledException marks expected setup failures, which show
+                        // only their message instead of a full stack trace.
+                        throw new OperationCanceledException("Unable to find certificate for last Coordinator login");
+                    }
+
+                    // NotAfter is in local time, so it is compared with DateTime.Now rather
+                    // than UtcNow.
+                    if (MainUI.ConnectCertificate.NotAfter < DateTime.Now)
+                    {
+                        throw new OperationCanceledException("Connect certificate expired");
+                    }
+                        
+                }
+
+            }
+            return true;
         }
 
         void InvokeSafe(Action action)
@@ -271,6 +282,21 @@ namespace Alravia.Operation.Client.BridgeClient
 
         private void btnConnect_Click(object? sender, EventArgs e)
         {
+            try
+            {
+                // Reads the certificate as the start does, which after a first login has not read it.
+                if (!LoadConnectCertificate()) return;
+            }
+            catch (OperationCanceledException ec)
+            {
+                MessageBox.Show(this, ec.Message);
+                return;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.ToString());
+                return;
+            }
             this.btnConnect.Enabled = false;
             IsRunning = true;
 

@@ -84,6 +84,18 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ConnectAfterAFirstQrLoginForwards()
+        {
+            Open();
+            Login("12345", ApiHash);
+            Ui.WaitFor(() => Get<Button>("btnLogin").Text == "Telegram logged in");
+            SignIn();
+            Ui.Run(() => Get<Button>("btnConnect").PerformClick());
+            relay.Send("{\"Text\":\"first session\",\"ChannelType\":1,\"ChannelId\":7}");
+            Ui.WaitFor(() => Log.Contains("SendMessage to chat 7: \"first session\""));
+        }
+
+        [Fact]
         public void RelayedChatIsForwardedByChannelType()
         {
             LoginAndSignIn();
