@@ -73,9 +73,11 @@ namespace Alravia.Operation.Client.BridgeClient
             Shown += this.MainUI_Shown;
             FormClosing += (s, e) =>
             {
-                // Stops the loop and cancels the current subscription, so no new one is opened.
+                // Stops the loop and cancels the current subscription, so no new one is opened, and
+                // takes the tray icon down, whose finalizer would otherwise keep the process alive.
                 IsRunning = false;
                 cancellationTokenSource?.Cancel();
+                tray.Visible = false;
             };
         }
 
