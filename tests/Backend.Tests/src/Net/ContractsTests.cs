@@ -97,9 +97,9 @@ public class ContractsTests
         var data = new byte[150000];
         new Random(1).NextBytes(data);
         var chunks = new List<byte[]>();
-        // Each chunk is taken as it comes, as a stream serializer does: the buffer is reused.
+        // The chunks are kept before any is sent, so each must hold its own data.
         await foreach (var chunk in ParamWraperBinary.FromStream(new BinaryReader(new MemoryStream(data))))
-            chunks.Add(ProtoSerializer.Deserialize<ParamWraperBinary>(ProtoSerializer.Serialize(chunk)).Data);
+            chunks.Add(chunk.Data);
         Assert.Equal(new[] { 65535, 65535, 18930 }, chunks.Select(c => c.Length));
         Assert.Equal(data, chunks.SelectMany(c => c));
     }
@@ -119,9 +119,9 @@ public class ContractsTests
         var avatar = new AvatarInfoLite { Id = 5, Name = "a" };
         Assert.True(avatar.Equals(5u) && avatar.Equals(new AvatarInfoLite { Id = 5 }));
         Assert.False(avatar.Equals(null) || avatar.Equals(6u) || avatar.Equals(new AccountInfoLite { Id = 5 }));
-        var account = new AccountInfoLite { Id = 5 };
-        Assert.True(account.Equals(5u) && account.Equals(5L) && account.Equals(new AccountInfoLite { Id = 5 }));
-        Assert.False(account.Equals(null) || account.Equals(6L) || account.Equals(avatar));
+        var account = new AccountInfoLite { Id = 5, TelegramId = 70 };
+        Assert.True(account.Equals(5u) && account.Equals(70L) && account.Equals(new AccountInfoLite { Id = 5 }));
+        Assert.False(account.Equals(null) || account.Equals(5L) || account.Equals(avatar));
     }
 
     [Fact]

@@ -64,7 +64,7 @@ public class AccountInfoLite
         if(obj is uint num)
             return Id == num;
         if(obj is long val)
-            return Id == val;
+            return TelegramId == val;
 
         return obj is AccountInfoLite account && Id == account.Id;
     }
@@ -378,13 +378,13 @@ public class ParamWraperBinary
     {
         int unit = 65535;
 
-        var array = new byte[unit];
+        byte[] array;
 
         int len = 0;
 
         do {
-            if(array.Length < unit)
-                array = new byte[unit];
+            // Each chunk gets its own buffer, as a caller may keep it after the next read.
+            array = new byte[unit];
 
             len = reader.Read(array, 0, array.Length);
             if(len == 0) break;
