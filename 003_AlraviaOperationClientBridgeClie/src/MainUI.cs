@@ -317,8 +317,8 @@ namespace Alravia.Operation.Client.BridgeClient
 
         /// <summary>
         /// Runs one relay subscription until the stream ends, is cancelled or fails. Errors are
-        /// never rethrown; they are turned into a wait (30 s for RPC errors other than Cancelled,
-        /// 10 s for others), so the calling loop keeps going.
+        /// never rethrown; they are written to the log and turned into a wait (30 s for RPC errors
+        /// other than Cancelled, 10 s for others), so the calling loop keeps going.
         /// </summary>
         async Task Listen()
         {
@@ -349,15 +349,15 @@ namespace Alravia.Operation.Client.BridgeClient
                             try
                             {
                                 // Channel type 255 is a connection notice rather than a chat
-                                // message; it marks the button as connected and ends this
-                                // subscription.
+                                // message; it marks the button as connected, and the
+                                // subscription goes on to the chats.
                                 if (next.ChannelType == 255)
                                 {
                                     this.Invoke(new MethodInvoker(() =>
                                     {
                                         this.btnConnect.Text = "Connected";
                                     }));
-                                    return;
+                                    continue;
                                 }
 
                                 ChatGroupType serverChatType = (ChatGroupType)next.ChannelType;
@@ -408,10 +408,14 @@ namespace Alravia.Operation.Client.BridgeClient
             catch (RpcException ex)
             {
                 if (ex.StatusCode != StatusCode.Cancelled)
+                {
+                    Helpers.Log?.Invoke(4, "Relay subscription failed: " + ex.Message);
                     System.Threading.Tasks.Task.WaitAll(Task.Delay(30000));
+                }
             }
             catch (Exception ex)
             {
+                Helpers.Log?.Invoke(4, "Relay subscription failed: " + ex.Message);
                 System.Threading.Tasks.Task.WaitAll(Task.Delay(10000));
             }
         }

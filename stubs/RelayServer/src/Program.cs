@@ -1,8 +1,8 @@
 // Stand-in for the game's relay server, which is not part of this project. It serves 005's
 // IRelayGameChat code-first with gRPC-Web on https://127.0.0.1:9933, requires a client certificate
 // and accepts any. SubscribeRelay streams the chat file named on the command line: each line is one
-// GameChat as JSON, sent once to one subscriber; lines appended later are sent as they come. A 255
-// notice ends its subscription, as it does on the client's side, so the next line waits for the next.
+// GameChat as JSON, sent once to one subscriber; lines appended later are sent as they come. Each
+// subscription starts with a connection notice, a GameChat of ChannelType 255.
 // Usage: RelayServer CHATFILE SERVER.crt SERVER.key (relay.sh beside this folder makes the certificate).
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -55,12 +55,9 @@ class RelayGameChat(Channel<GameChat> chats) : IRelayGameChat
     {
         var certificate = context.ServerCallContext!.GetHttpContext().Connection.ClientCertificate;
         Console.WriteLine($"Subscriber {certificate?.Subject}: TelegramId {detail.TelegramId}, AccountId {detail.AccountId}, IsOnline {detail.IsOnline}");
+        yield return new GameChat { ChannelType = 255 };
         await foreach (var chat in chats.Reader.ReadAllAsync(context.CancellationToken))
-        {
             yield return chat;
-            if (chat.ChannelType == 255)
-                yield break;
-        }
     }
 
     public IAsyncEnumerable<GameChat.ClientStatus> ListenTelegramStatus(IAsyncEnumerable<GameChat> chat, CallContext context = default)

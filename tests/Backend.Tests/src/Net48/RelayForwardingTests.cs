@@ -99,20 +99,15 @@ namespace Backend.Tests
         public void RelayedChatIsForwardedByChannelType()
         {
             LoginAndSignIn();
-            int subscribers = relay.Count("Subscriber CN=Coordinator");
             Open();
-            Ui.WaitFor(() => relay.Count("Subscriber CN=Coordinator") > subscribers);
+            // The relay's connection notice opens the subscription, which goes on to the chats.
+            Ui.WaitFor(() => Get<Button>("btnConnect").Text == "Connected");
             relay.Send("{\"Text\":\"guild chat\",\"ChannelType\":1,\"ChannelId\":111,\"Entities\":[{\"Offset\":0,\"Length\":5,\"Url\":\"https://example.org/a\"}]}");
             relay.Send("{\"Text\":\"world chat\",\"ChannelType\":3,\"ChannelId\":333}");
             relay.Send("{\"Text\":\"guild channel\",\"ChannelType\":2,\"ChannelId\":222,\"ChannelHash\":99,\"Entities\":[{\"Offset\":6,\"Length\":7,\"Url\":\"https://example.org/b\"}]}");
             Ui.WaitFor(() => Log.Contains("SendMessage to channel 222 (hash 99): \"guild channel\" [6,7 https://example.org/b]"));
             Assert.Contains("SendMessage to chat 111: \"guild chat\" [0,5 https://example.org/a]", Log);
             Assert.DoesNotContain("world chat", Log);
-
-            relay.Send("{\"ChannelType\":255}");
-            Ui.WaitFor(() => Get<Button>("btnConnect").Text == "Connected");
-            relay.Send("{\"Text\":\"again\",\"ChannelType\":1,\"ChannelId\":111}");
-            Ui.WaitFor(() => Log.Contains("SendMessage to chat 111: \"again\""));
         }
 
         [Fact]
