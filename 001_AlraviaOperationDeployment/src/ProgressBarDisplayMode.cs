@@ -1,10 +1,3 @@
-using System.CodeDom.Compiler;
-using System.Dynamic;
-using System.Management;
-using System.Net.NetworkInformation;
-using System.Security.AccessControl;
-using System.Security.Principal;
-
 namespace Alravia.Operation.Deployment
 {
     /// <summary>

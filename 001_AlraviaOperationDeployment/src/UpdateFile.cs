@@ -187,8 +187,7 @@ namespace Alravia.Operation.Deployment {
 		}
 
 		public override bool Equals(object obj) {
-			if(obj is UInt32) {
-				UInt32 valueToCompare = (UInt32)obj;
+			if(obj is UInt32 valueToCompare) {
 				return Value == valueToCompare;
 			}
 			else {
@@ -284,14 +283,7 @@ namespace Alravia.Operation.Deployment {
 		public int FileCount => Files.Count;
 
 		public override bool Equals(object obj) {
-			if(obj == null) {
-				return false;
-			}
-
-			PatchFile pFile;
-			if(obj is PatchFile)
-				pFile = (PatchFile)obj;
-			else
+			if(!(obj is PatchFile pFile))
 				return false;
 
 			// Equality uses version, type and application only; the file list and path are
@@ -473,7 +465,7 @@ namespace Alravia.Operation.Deployment {
 		/// Replaces the scheduler and factory; tasks already queued stay on the old scheduler with
 		/// its old limit. A value of zero makes the TaskQueue constructor throw.
 		/// </summary>
-		public static void SetDegreeOfParrallelis(byte par) {
+		public static void SetDegreeOfParallelism(byte par) {
 			DegreeOfParallelism = par;
 			queue = new TaskQueue(DegreeOfParallelism);
 			Queue = new TaskFactory(queue);

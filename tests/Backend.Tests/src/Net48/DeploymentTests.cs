@@ -133,7 +133,7 @@ namespace Backend.Tests
             foreach (byte degree in new byte[] { 2, 3 })
             {
                 if (degree != QueueExecutor.DegreeOfParallelism)
-                    QueueExecutor.SetDegreeOfParrallelis(degree);
+                    QueueExecutor.SetDegreeOfParallelism(degree);
                 int running = 0, most = 0;
                 var tasks = new Task[6];
                 for (int i = 0; i < tasks.Length; i++)
