@@ -14,10 +14,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using TL;
 using WTelegram;
-using System.Runtime.CompilerServices;
-using Alravia.Operation.Client.BridgeClient;
-using System.Security.Authentication;
-using AuthenticationException = System.Security.Authentication.AuthenticationException;
 using Grpc.Net.Client;
 using Grpc.Net.Client.Web;
 
@@ -55,7 +51,7 @@ namespace Alravia.Operation.Client.BridgeClient
             InitializeComponent();
             // Minimising hides the window to the tray, but not while the tray handler is restoring
             // it (Tag is set then), so a restore is never hidden again at once.
-            Resize += (e, i) =>
+            Resize += (s, e) =>
             {
                 if (WindowState == FormWindowState.Minimized && tray.Tag is null)
                 {
@@ -63,7 +59,7 @@ namespace Alravia.Operation.Client.BridgeClient
                     Hide();
                 }
             };
-            tray.DoubleClick += (e, i) =>
+            tray.DoubleClick += (s, e) =>
             {
                 tray.Tag = true;
                 Show();
@@ -276,8 +272,7 @@ namespace Alravia.Operation.Client.BridgeClient
             using (PngByteQRCode qrCode = new PngByteQRCode(qrCodeData))
             using (var ms = new MemoryStream(qrCode.GetGraphic(20)))
             {
-                System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
-                QRBox.Image = img;
+                QRBox.Image = System.Drawing.Image.FromStream(ms);
 
             }
         }
@@ -333,14 +328,14 @@ namespace Alravia.Operation.Client.BridgeClient
                 var context = new CallContext(callOptions);
 
 
-                var conextToLink = new GameChat.ClientStatus(this.client.UserId, 0, true);
+                var clientStatus = new GameChat.ClientStatus(this.client.UserId, 0, true);
 
                 if (IsRunning)
                 {
-                    // The first GetService call runs ClientRegis's static constructor, which reads
+                    // The first GetService call runs ClientRegistry's static constructor, which reads
                     // ConnectCertificate; it must be set by then, or the client is built without a
                     // certificate.
-                    var relayStream = ClientRegis.GetService<IRelayGameChat>().SubscribeRelay(conextToLink, context).GetAsyncEnumerator();
+                    var relayStream = ClientRegistry.GetService<IRelayGameChat>().SubscribeRelay(clientStatus, context).GetAsyncEnumerator();
                     try
                     {
                         while (await relayStream.MoveNextAsync())
@@ -381,7 +376,7 @@ namespace Alravia.Operation.Client.BridgeClient
 
                                 // Each relay entity becomes a text link with its offset and length
                                 // kept; a null Entities list sends plain text.
-                                MessageEntity[]? entitites = next.Entities?.Select(x => new MessageEntityTextUrl()
+                                MessageEntity[]? entities = next.Entities?.Select(x => new MessageEntityTextUrl()
                                 {
                                     length = x.Length,
                                     offset = x.Offset,
@@ -390,7 +385,7 @@ namespace Alravia.Operation.Client.BridgeClient
 
                                 // The send is not awaited, so delivery errors are not seen here
                                 // and messages may go out while earlier ones are still pending.
-                                _ = this.client.SendMessageAsync(chatToReceive, next.Text, entities: entitites);
+                                _ = this.client.SendMessageAsync(chatToReceive, next.Text, entities: entities);
                             }
                             catch
                             {
@@ -410,13 +405,13 @@ namespace Alravia.Operation.Client.BridgeClient
                 if (ex.StatusCode != StatusCode.Cancelled)
                 {
                     Helpers.Log?.Invoke(4, "Relay subscription failed: " + ex.Message);
-                    System.Threading.Tasks.Task.WaitAll(Task.Delay(30000));
+                    Task.Delay(30000).Wait();
                 }
             }
             catch (Exception ex)
             {
                 Helpers.Log?.Invoke(4, "Relay subscription failed: " + ex.Message);
-                System.Threading.Tasks.Task.WaitAll(Task.Delay(10000));
+                Task.Delay(10000).Wait();
             }
         }
 
@@ -609,12 +604,12 @@ namespace Alravia.Operation.Client.BridgeClient
         /// Builds the gRPC client a single time per process, using the certificate that was current
         /// at that moment; a later certificate change is not picked up.
         /// </summary>
-        private class ClientRegis
+        private class ClientRegistry
         {
             private static readonly Microsoft.Extensions.DependencyInjection.ServiceProvider _serviceProvider;
             private static readonly HttpClientHandler _httpClientHandler;
 
-            static ClientRegis()
+            static ClientRegistry()
             {
                 _httpClientHandler = new HttpClientHandler();
 
