@@ -1,4 +1,3 @@
-using Alravia.Operation.Contract;
 using System;
 using System.Collections.Generic;
 using System.Data;
