@@ -1,4 +1,4 @@
-// Stand-in for the game's relay server, which is not part of this project. It serves 005's
+// Stand-in for the game's relay server, which is not part of this project. It serves the
 // IRelayGameChat code-first with gRPC-Web on https://127.0.0.1:9933, requires a client certificate
 // and accepts any. SubscribeRelay streams the chat file named on the command line: each line is one
 // GameChat as JSON, sent once to one subscriber; lines appended later are sent as they come. Each
