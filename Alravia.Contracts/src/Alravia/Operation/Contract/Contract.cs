@@ -377,13 +377,11 @@ public class ParamWraperBinary
     {
         int unit = 65535;
 
-        byte[] array;
-
         int len = 0;
 
         do {
             // Each chunk gets its own buffer, as a caller may keep it after the next read.
-            array = new byte[unit];
+            var array = new byte[unit];
 
             len = reader.Read(array, 0, array.Length);
             if(len == 0) break;
